@@ -1,0 +1,13 @@
+using Xamarin.Forms;
+namespace RadMeter
+{
+    /// <summary>
+    /// Declares no properties or drawing of its own.
+    /// </summary>
+    public class AdMobView : View
+    {
+        public AdMobView()
+        {
+        }
+    }
+}
