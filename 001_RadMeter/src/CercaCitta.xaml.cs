@@ -1,6 +1,7 @@
 using System;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 using System.Collections.Generic;
 using Newtonsoft.Json;

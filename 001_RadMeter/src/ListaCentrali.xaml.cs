@@ -269,11 +269,11 @@ namespace RadMeter
             if (DatiSensori.listaOrdinata == null)
                 return -1;
 
-            // EndElememnt is an exclusive end index, clamped to Count - 1. Example: indice 20 and
+            // EndElememnt is an exclusive end index, clamped to Count. Example: indice 20 and
             // maxElem 10 give rows 20 to 29.
             int EndElememnt = indice + maxElem;
-            if (EndElememnt > DatiSensori.listaOrdinata.Count - 1)
-                EndElememnt = DatiSensori.listaOrdinata.Count - 1;
+            if (EndElememnt > DatiSensori.listaOrdinata.Count)
+                EndElememnt = DatiSensori.listaOrdinata.Count;
             // Returns 0 when the start index is already past the clamped end, so scrolling further
             // adds nothing.
             if (EndElememnt < indice)

@@ -257,9 +257,9 @@ namespace RadMeter
             NomeCentrale.Text = p.name.ToUpper();
             LabLuogo.Text = p.country;
 
-            if (p.status == Stato.Attiva) LabStato.Text = AppResources.Attiva;
-            if (p.status == Stato.IN_Costruzione) LabStato.Text = AppResources.InCostruzione;
-            if (p.status == Stato.Dismessa) LabStato.Text = AppResources.Dismessa;
+            if (p.status == PowerPlant.ATTIVA) LabStato.Text = AppResources.Attiva;
+            if (p.status == PowerPlant.COSTRUZIONE) LabStato.Text = AppResources.InCostruzione;
+            if (p.status == PowerPlant.DISMESSA) LabStato.Text = AppResources.Dismessa;
 
             LabMW.Text = String.Format("{0:n0} MW", p.power_mw);
             LabReattori.Text = p.units.ToString() + " " + AppResources.unita;

@@ -1,0 +1,10 @@
+namespace RadMeter
+{
+    /// <summary>
+    /// Shows an interstitial ad. Called through DependencyService.
+    /// </summary>
+    public interface IAdInterstitial
+    {
+        void ShowAd();
+    }
+}
