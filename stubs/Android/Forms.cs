@@ -29,6 +29,7 @@ namespace Xamarin.Forms
             Context = activity;
             Device.PlatformServices = new Piattaforma();
             Device.SetIdiom(TargetIdiom.Phone);
+            Device.Info = new Piattaforma.Display();
             DependencyService.Register<ISystemResourcesProvider, Piattaforma>();
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
             MessagingCenter.Unsubscribe<Page, AlertArguments>(Piattaforma.Avvisi, Page.AlertSignalName);
@@ -281,6 +282,13 @@ namespace Xamarin.Forms.Platform.Android
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(40, 20));
 
         public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+
+        public class Display : DeviceInfo
+        {
+            public override Size PixelScreenSize => new Size(Xamarin.Essentials.DeviceDisplay.MainDisplayInfo.Width, Xamarin.Essentials.DeviceDisplay.MainDisplayInfo.Height);
+            public override Size ScaledScreenSize => new Size(PixelScreenSize.Width / ScalingFactor, PixelScreenSize.Height / ScalingFactor);
+            public override double ScalingFactor => Xamarin.Essentials.DeviceDisplay.MainDisplayInfo.Density;
+        }
 
         /// <summary>
         /// Animations advance every 16 ms on the main thread.

@@ -194,11 +194,13 @@ namespace Telefono
             if (pagina == null)
                 return;
             List<Element> visibili = Visibili(pagina).ToList();
+            // As the renderers would: what a page put off until then (its alerts) runs, and the
+            // screen is laid out.
+            foreach (VisualElement mostrato in Pagine().Concat(visibili).OfType<VisualElement>())
+                ((IVisualElementController)mostrato).IsPlatformEnabled = true;
+            Pagine().First().Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
             if (pagina != paginaMostrata)
             {
-                // As its renderer would, so that what the page put off until then (its alerts) runs.
-                foreach (Page mostrata in Pagine())
-                    ((IVisualElementController)mostrata).IsPlatformEnabled = true;
                 paginaMostrata?.SendDisappearing();
                 paginaMostrata = pagina;
                 pagina.SendAppearing();

@@ -142,4 +142,156 @@ namespace RadMeter.Tests
             Assert.Equal(-55 + 0.118 * 18, Lavori.Rotazione(app.Schermo), 1);
         }
     }
+
+    public class LavoriPagineTest
+    {
+        /// <summary>
+        /// The plant rows shown: status icon, then arrow.
+        /// </summary>
+        static int Righe(string schermo) => Regex.Matches(schermo, @"Image: ico_centrale_(on|off|build)\.png\nImage: freccia_grigia").Count;
+
+        [Fact]
+        public void Foto_RitagliaDisegnaECondivideIlPng()
+        {
+            using var app = new AppSulTelefono("41.9,12.5", Lavori.Visto());
+            app.Attendi("Label LabNomeCitta: Roma");
+            app.Fai("tap ButtScattaFoto");
+            Assert.Contains("== Foto ==", app.Schermo);
+            Assert.Contains("* Camera: photo 600x600 cropped to", app.Schermo);
+            Assert.Contains("SKCanvasView canvasView: painted 1080x1080", app.Schermo);
+
+            string condivisa = Path.Combine(app.Cartella, "storage", "Temp", "tempfile.jpg");
+            Assert.Contains("* Intent started: {android.intent.action.CHOOSER INTENT={android.intent.action.SEND image/* TEXT=Radiation Scan Pro STREAM=file://" + condivisa + "} TITLE=Sharing}", app.Fai("tap ButtShare"));
+            using var png = SkiaSharp.SKBitmap.Decode(condivisa);
+            Assert.Equal(1080, png.Width);
+            Assert.Equal(1080, png.Height);
+        }
+
+        [Fact]
+        public void ListaCentrali_OrdinataPerDistanzaFinoAllUltima()
+        {
+            using var app = new AppSulTelefono("41.9,12.5", Lavori.Visto("Lingua", "it"));
+            app.Attendi("Label LabNomeCitta: Roma");
+            string schermo = app.Fai("tap ButtCentrali");
+            Assert.Matches("Label LabPuntidiInteresse: Punti di interesse\\nLabel: 1,701 km\\nLabel: Černobyl'\\n", schermo);
+            Assert.Matches("Label: 59 km\\nLabel: Latina\\nImage: ico_centrale_off.png", schermo);
+            Assert.Equal(20, Righe(schermo));
+            Assert.Equal(30, Righe(app.Fai("scroll MyScroll")));
+            schermo = app.Fai("scroll MyScroll");
+            Assert.Equal(36, Righe(schermo));
+            Assert.Matches("Label: 10,214 km\\nLabel: Diablo Canyon\\nImage: ico_centrale_on.png\\nImage: freccia_grigia.png\\nActivityIndicator", schermo);
+
+            schermo = app.Fai("tap Diablo Canyon");
+            Assert.Contains("== Mappa ==", schermo);
+            Assert.Contains("1 pins: Diablo Canyon", schermo);
+        }
+
+        [Fact]
+        public void MappaTutteLeCentrali_PinPannelloEValore()
+        {
+            using var app = new AppSulTelefono("41.9,12.5", Lavori.Visto());
+            app.Attendi("Label LabNomeCitta: Roma");
+            app.Fai("tap ButtMap");
+            Assert.Contains("Map MappaGoogle: Satellite, region 41.900,12.500 radius 500 km, 36 pins: Caorso; Trino;", app.Schermo);
+            Assert.Contains("Label LabValore: -.---", app.Fai("tap ButtGetValore"));
+
+            app.Fai("tap Caorso");
+            foreach (string riga in new[] { "NomeCentrale: CAORSO", "LabLuogo: Italy", "LabStato: Decommissioned", "LabMW: 860 MW", "LabReattori: 1 units", "LabDistanza: 411 Km", "ImgScala: ind_2.png", "LabValore: 0.106" })
+                Assert.Contains(riga, app.Schermo);
+            Assert.Contains("Label LabValore: 0.106", app.Fai("tap ButtGetValore"));
+        }
+
+        [Fact]
+        public void MappaDiUnPuntoCaldo_PinA2KmPannelloEValore()
+        {
+            using var app = new AppSulTelefono("41.9,12.5", Lavori.Visto());
+            app.Attendi("Label LabNomeCitta: Roma");
+            app.Fai("tap ButtCentrali");
+            app.Fai("tap Fukushima Daiichi");
+            Assert.Contains("Map MappaGoogle: Satellite, region 37.421,141.033 radius 2 km, 1 pins: Fukushima Daiichi", app.Schermo);
+            foreach (string riga in new[] { "NomeCentrale: FUKUSHIMA DAIICHI", "LabLuogo: Points of interest", "LabStato: Decommissioned", "LabDistanza: 9,768 Km", "ImgScala: ind_4.png" })
+                Assert.Contains(riga, app.Schermo);
+            Assert.Contains("Label LabValore: 0.399", app.Schermo);
+        }
+
+        [Fact]
+        public void Legenda_SiApreDallaBarra()
+        {
+            using var app = new AppSulTelefono("41.9,12.5", Lavori.Visto());
+            app.Fai("tap ButtInfo");
+            Assert.Contains("== Legenda ==", app.Schermo);
+            Assert.Contains("Label LabLegenda: Legend\nImage ImgLegenda: legenda.png", app.Schermo);
+        }
+
+        [Fact]
+        public void Impostazioni_LinguaSkinVersioneAggiornamentoInformazioni()
+        {
+            using var app = new AppSulTelefono("41.9,12.5", Lavori.Visto());
+            app.Fai("tap ButtImpostazioni");
+            Assert.Contains("Label Lab_version: Ver. 1.0\nLabel Lab_build:  (build 1) ", app.Schermo);
+
+            app.Fai("pick PicketLanguage 6");
+            Assert.Equal("de", app.Impostazione("Lingua"));
+            Assert.Contains("Label LabImpostazioni: Einstellungen", app.Schermo);
+            Assert.Contains("Picker PicketLanguage: Deutsch", app.Schermo);
+
+            Assert.Contains("* URI opened: https://play.google.com/store/apps/details?id=it.lanbenix.radiationscanpro", app.Fai("tap Aggiornamento"));
+            app.Fai("tap ButtInformazioni");
+            Assert.Contains("== Informazioni ==\nImage Header_logo: logo_header.png\nLabel LabInformazioni: Informationen\nLabel LabDisclaimer: ", app.Schermo);
+            Assert.Contains("== Impostazioni ==", app.Fai("back"));
+
+            app.Fai("tap ButtCambiaSkin");
+            Assert.Contains("Image Skin_Sel2: puntino_selected.png", app.Fai("tap Skin2"));
+            Assert.Equal("2", app.Impostazione("Skin"));
+            Assert.Contains("Label Lab_skin_sel: SOVIET 1956", app.Fai("tap Back"));
+            app.Fai("tap ButtGieger");
+            Assert.Contains("Image Lancetta: lancetta_r_2.png", app.Schermo);
+            Assert.Contains("Image ImgSfondoValori: sfondo_valori_2.png", app.Schermo);
+        }
+
+        [Fact]
+        public void Navigazione_BarraIndietroEStopDelSuono()
+        {
+            using var app = new AppSulTelefono("41.9,12.5", Lavori.Visto("Selettore2", "ON"));
+            foreach (var (pulsante, pagina) in new[] { ("ButtMap", "Mappa"), ("ButtCentrali", "ListaCentrali"), ("ButtInfo", "Legenda"), ("ButtImpostazioni", "Impostazioni") })
+            {
+                Assert.Contains("== " + pagina + " ==", app.Fai("tap " + pulsante));
+                Assert.Contains("== MainPage ==", app.Fai("back"));
+            }
+            Assert.Contains("== Impostazioni ==", app.Fai("tap ButtImpostazioni"));
+            Assert.Contains("== Legenda ==", app.Fai("tap ButtInfo"));
+            Assert.Contains("== ListaCentrali ==", app.Fai("tap ButtCentrali"));
+            Assert.Contains("== Mappa ==", app.Fai("tap ButtMap"));
+            Assert.Contains("== MainPage ==", app.Fai("tap ButtGieger"));
+
+            app.Attendi("Sound: v_0_1 loop playing");
+            Assert.Contains("Sound: v_0_1 loop stopped", app.Fai("back"));
+        }
+    }
+
+    public class LavoriPubblicitaTest
+    {
+        [Fact]
+        public void Pubblicita_InterstizialeAllAvvioEOgniMinutoEBanner()
+        {
+            using var app = new AppSulTelefono("41.9,12.5", Lavori.Visto());
+            Assert.Contains("* Ad interstitial shown: ADMOB_ANDROID_INTERSTITIAL_ID", app.Schermo);
+            Assert.Contains("* Ad banner shown: ADMOB_ANDROID_BANNER_ID", app.Schermo);
+            Assert.DoesNotContain("Ad interstitial", app.Fai("wait 55"));
+            Assert.Contains("* Ad interstitial shown: ADMOB_ANDROID_INTERSTITIAL_ID", app.Attendi("Ad interstitial", 10));
+        }
+    }
+
+    public class LavoriSonnoTest
+    {
+        [Fact]
+        public void SonnoERipresa_SuonoEPubblicitaInPausa()
+        {
+            using var app = new AppSulTelefono("41.9,12.5", Lavori.Visto("Selettore2", "ON"));
+            app.Attendi("Sound: v_0_1 loop playing");
+            Assert.Contains("Sound: v_0_1 loop stopped", app.Fai("home"));
+            Assert.DoesNotContain("Ad interstitial", app.Fai("wait 65"));
+            Assert.Contains("Sound: v_0_1 loop playing", app.Fai("open"));
+        }
+    }
 }
