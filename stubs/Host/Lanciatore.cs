@@ -49,10 +49,17 @@ namespace Telefono
             string[] parti = comando.Trim().Split(' ', 2);
             string argomento = parti.Length > 1 ? parti[1] : "";
             string errore = null;
-            if (parti[0] == "wait")
-                Thread.Sleep(TimeSpan.FromSeconds(double.Parse(argomento, CultureInfo.InvariantCulture)));
-            else
-                Piattaforma.Ciclo.Send(_ => errore = Tocca(parti[0], argomento), null);
+            try
+            {
+                if (parti[0] == "wait")
+                    Thread.Sleep(TimeSpan.FromSeconds(double.Parse(argomento, CultureInfo.InvariantCulture)));
+                else
+                    Piattaforma.Ciclo.Send(_ => errore = Tocca(parti[0], argomento), null);
+            }
+            catch (Exception e)
+            {
+                errore = e.Message;
+            }
             Thread.Sleep(Assestamento);
             return (errore == null ? "" : "! " + errore + "\n") + Schermata();
         }

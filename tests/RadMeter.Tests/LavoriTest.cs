@@ -172,12 +172,15 @@ namespace RadMeter.Tests
         {
             using var app = new AppSulTelefono("41.9,12.5", Lavori.Visto("Lingua", "it"));
             app.Attendi("Label LabNomeCitta: Roma");
-            string schermo = app.Fai("tap ButtCentrali");
+            app.Fai("tap ButtCentrali");
+            string schermo = app.Fai("wait 1");
             Assert.Matches("Label LabPuntidiInteresse: Punti di interesse\\nLabel: 1,701 km\\nLabel: Černobyl'\\n", schermo);
             Assert.Matches("Label: 59 km\\nLabel: Latina\\nImage: ico_centrale_off.png", schermo);
             Assert.Equal(20, Righe(schermo));
-            Assert.Equal(30, Righe(app.Fai("scroll MyScroll")));
-            schermo = app.Fai("scroll MyScroll");
+            app.Fai("scroll MyScroll");
+            Assert.Equal(30, Righe(app.Fai("wait 1")));
+            app.Fai("scroll MyScroll");
+            schermo = app.Fai("wait 1");
             Assert.Equal(36, Righe(schermo));
             Assert.Matches("Label: 10,214 km\\nLabel: Diablo Canyon\\nImage: ico_centrale_on.png\\nImage: freccia_grigia.png\\nActivityIndicator", schermo);
 
@@ -196,9 +199,11 @@ namespace RadMeter.Tests
             Assert.Contains("Label LabValore: -.---", app.Fai("tap ButtGetValore"));
 
             app.Fai("tap Caorso");
+            app.Attendi("LabValore: 0.106");
             foreach (string riga in new[] { "NomeCentrale: CAORSO", "LabLuogo: Italy", "LabStato: Decommissioned", "LabMW: 860 MW", "LabReattori: 1 units", "LabDistanza: 411 Km", "ImgScala: ind_2.png", "LabValore: 0.106" })
                 Assert.Contains(riga, app.Schermo);
-            Assert.Contains("Label LabValore: 0.106", app.Fai("tap ButtGetValore"));
+            app.Fai("tap ButtGetValore");
+            app.Attendi("Label LabValore: 0.106");
         }
 
         [Fact]
@@ -208,10 +213,10 @@ namespace RadMeter.Tests
             app.Attendi("Label LabNomeCitta: Roma");
             app.Fai("tap ButtCentrali");
             app.Fai("tap Fukushima Daiichi");
+            app.Attendi("Label LabValore: 0.399");
             Assert.Contains("Map MappaGoogle: Satellite, region 37.421,141.033 radius 2 km, 1 pins: Fukushima Daiichi", app.Schermo);
             foreach (string riga in new[] { "NomeCentrale: FUKUSHIMA DAIICHI", "LabLuogo: Points of interest", "LabStato: Decommissioned", "LabDistanza: 9,768 Km", "ImgScala: ind_4.png" })
                 Assert.Contains(riga, app.Schermo);
-            Assert.Contains("Label LabValore: 0.399", app.Schermo);
         }
 
         [Fact]
