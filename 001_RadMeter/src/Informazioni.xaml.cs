@@ -1,5 +1,5 @@
-using Xamarin.Forms.Xaml;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace RadMeter
 {
