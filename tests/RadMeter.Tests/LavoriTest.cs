@@ -90,7 +90,7 @@ namespace RadMeter.Tests
         {
             using var app = new AppSulTelefono("41.9,12.5", Lavori.Visto());
             app.Attendi("Label LabNomeCitta: Roma");
-            app.Fai("tap ButtCercaCitta");
+            app.Fai("tap Selettore_Puls1");
             Assert.Contains("== CercaCitta ==", app.Schermo);
             Assert.Contains("Entry NomeCitta: \"\" (Search city)", app.Schermo);
 
@@ -165,6 +165,8 @@ namespace RadMeter.Tests
             using var png = SkiaSharp.SKBitmap.Decode(condivisa);
             Assert.Equal(1080, png.Width);
             Assert.Equal(1080, png.Height);
+            // The texts are drawn nearly black over the photo, which has no black.
+            Assert.True(png.Pixels.Count(p => p.Red < 40 && p.Green < 40 && p.Blue < 40) > 1000);
         }
 
         [Fact]
