@@ -99,9 +99,10 @@ namespace RadMeter
             }
             else if (PAGE_CODE == PAGE_CERCA)
             {
-                // Pushes onto the existing stack instead of replacing it, so Navigation must
-                // already hold a page. The push is not awaited.
-                Navigation.PushAsync(new CercaCitta());
+                // Pushed modally on the existing page instead of replacing it, as CercaCitta
+                // closes itself with PopModalAsync, so Navigation must already hold a page. The
+                // push is not awaited.
+                Navigation.Navigation.PushModalAsync(new CercaCitta());
             }
             else
             {

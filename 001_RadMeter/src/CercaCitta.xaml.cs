@@ -129,12 +129,11 @@ namespace RadMeter
 
         public void AvviaTimer()
         {
-            // Returns true so the timer never stops, even after the page is popped, since nothing
-            // here cancels it.
+            // Runs while the page is pushed: a popped page has no parent, and its timer stops.
             Device.StartTimer(TimeSpan.FromSeconds(.2), () =>
             {
                 VerificaPerRicerca();
-                return true; // runs again, or false to stop
+                return Parent != null; // runs again, or false to stop
             });
         }
 

@@ -130,6 +130,7 @@ namespace RadMeter
             SKImageInfo newinfo_img = new SKImageInfo(size_temp, size_temp);
             SKBitmap resizedBitmap_immagine_foto = bitmap.Resize(newinfo_img, SKFilterQuality.High);
             canvas.DrawBitmap(resizedBitmap_immagine_foto, 0, 0);
+            resizedBitmap_immagine_foto.Dispose();
 
 
             var assembly = GetType().GetTypeInfo().Assembly;
@@ -140,9 +141,11 @@ namespace RadMeter
             }
 
             // The overlay is stretched to the whole surface and drawn after the photo so it sits
-            // on top.
+            // on top. Only the overlay and the resized copies are freed; the photo stays cached.
             resizedBitmap_immagine_foto = bitmap.Resize(info_img, SKFilterQuality.High);
+            bitmap.Dispose();
             canvas.DrawBitmap(resizedBitmap_immagine_foto, 0, 0);
+            resizedBitmap_immagine_foto.Dispose();
 
             // The tipo argument selects position and size: 0 city, 1 dose value, 2 unit, 3 date
             // and time.
@@ -154,7 +157,13 @@ namespace RadMeter
             DisegnaTesto(canvas, current_data.ToString("f", CultureInfo.CurrentCulture), 3);
 
             //salvo l'immagine come PNG
-            pngImage = surface.Snapshot().Encode();
+            // The stream reads the data, so it is freed first, then the data of the last paint.
+            img_conDati?.Dispose();
+            pngImage?.Dispose();
+            using (SKImage snapshot = surface.Snapshot())
+            {
+                pngImage = snapshot.Encode();
+            }
             img_conDati = pngImage.AsStream();
 
         }
@@ -234,6 +243,7 @@ namespace RadMeter
                 }
 
                 canvas.DrawText(Testo, x_testo, y_testo, textPaint);
+                skFont?.Dispose();
             }
 
         }

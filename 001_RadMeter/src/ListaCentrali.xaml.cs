@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -11,6 +12,8 @@ namespace RadMeter
     {
         static int maxElem = 20;
         int NElementiMem = 20;
+        // Pages of plants are loaded one at a time, so two loads never share a start index.
+        SemaphoreSlim SemaforoCaricamento = new SemaphoreSlim(1);
         public ListaCentrali()
         {
             InitializeComponent();
@@ -35,10 +38,12 @@ namespace RadMeter
             CaricaGridPuntiInteresse();
 
             // Plants are loaded off the UI thread so the constructor returns before the rows are
-            // built.
+            // built. The semaphore is taken here, so a scroll waits for this first page of 20.
+            SemaforoCaricamento.Wait();
             Task.Run(async () =>
             {
                 await CaricaGridCentraliNucleari(0);
+                SemaforoCaricamento.Release();
             });
         }
 
@@ -97,6 +102,7 @@ namespace RadMeter
             {
                 Task.Run(async () =>
                 {
+                    await SemaforoCaricamento.WaitAsync();
                     // After the first page of 20, each further page adds 10 plants. maxElem is
                     // static, so this also changes the page size for later instances until the
                     // constructor resets it.
@@ -105,6 +111,7 @@ namespace RadMeter
                     // Advances the start index only after the page has been queued, so the next
                     // scroll continues where this one ended, e.g. 20, then 30, then 40.
                     NElementiMem = NElementiMem + maxElem;
+                    SemaforoCaricamento.Release();
                 });
             }
         }

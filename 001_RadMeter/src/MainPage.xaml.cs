@@ -478,7 +478,8 @@ namespace RadMeter
 
 
 
-                if (Uty.CaricaImpostazioni("Selettore1").Equals("MANUALE"))
+                // As for the switch image, any value other than "GPS" is the manual position.
+                if (!Uty.CaricaImpostazioni("Selettore1").Equals("GPS"))
                 {
                     if (DatiSensori.PosizioneCorrenteManuale != null)
                     {

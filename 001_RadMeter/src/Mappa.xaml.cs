@@ -241,7 +241,7 @@ namespace RadMeter
         public void MuoviMappa(double zoomLevel, double latitudine, double longitudine)
         {
             if (MappaGoogle.VisibleRegion != null)
-                MappaGoogle.MoveToRegion(new MapSpan(MappaGoogle.VisibleRegion.Center, latitudine, longitudine));
+                MappaGoogle.MoveToRegion(new MapSpan(new Position(latitudine, longitudine), MappaGoogle.VisibleRegion.LatitudeDegrees, MappaGoogle.VisibleRegion.LongitudeDegrees));
         }
 
         public void MuoviMappaConCentro(double KmRaggio, double latitudine, double longitudine)

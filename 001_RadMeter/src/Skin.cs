@@ -12,12 +12,11 @@ namespace RadMeter
         public static int IDSKIN_old = 1;
 
         /// <summary>
-        /// Setting the same ID twice in a row still makes the old and new values equal, so no
-        /// change is reported.
+        /// IDSKIN_old is left to the change check, so setting the same ID twice in a row still
+        /// reports the change.
         /// </summary>
         public static void setSkin(int ID)
         {
-            IDSKIN_old = IDSKIN;
             IDSKIN = ID;
         }
 

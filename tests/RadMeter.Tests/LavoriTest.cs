@@ -64,6 +64,11 @@ namespace RadMeter.Tests
             Assert.Contains("Label LabValoreRadiazione: -.---", app.Schermo);
             Assert.Contains("* Intent started: {android.settings.APPLICATION_DETAILS_SETTINGS package:it.radmeter NewTask}", app.Fai("answer yes"));
             Assert.DoesNotContain("Alert:", app.Fai("wait 4"));
+
+            // No position source saved: the switch shows the manual position, and the meter keeps to it.
+            using var senzaScelta = new AppSulTelefono(null, new Dictionary<string, string> { ["isTutorialVisto"] = "OK" });
+            Assert.Contains("Image Selettore_Puls1: leva_d_1.png", senzaScelta.Fai("wait 3"));
+            Assert.DoesNotContain("Alert:", senzaScelta.Schermo);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -95,7 +96,47 @@ namespace RadMeter.Tests
             Skin.setSkin(2);
             Assert.False(Skin.isSkinChanged());
             Skin.setSkin(1);
+            Skin.setSkin(1);
             Assert.True(Skin.isSkinChanged());
+        }
+
+        [Fact]
+        public void ListaCentrali_ScrollRavvicinatiCaricanoOgniCentraleUnaVolta()
+        {
+            ListaCentrali lista = null;
+            TelefonoInProcesso.SulMainThread(() =>
+            {
+                lista = new ListaCentrali();
+                var scroll = (IScrollViewController)lista.FindByName<ScrollView>("MyScroll");
+                for (int y = 1; y <= 4; y++)
+                    scroll.SetScrolledPosition(0, y);
+            });
+            Thread.Sleep(1500);
+            TelefonoInProcesso.SulMainThread(() =>
+            {
+                var nomi = lista.FindByName<Grid>("GridListaCentrali").Children.Where(v => Grid.GetColumn(v) == 1).OrderBy(Grid.GetRow).Select(v => ((Label)v).Text).ToList();
+                Assert.Equal(36, nomi.Count);
+                Assert.Equal(DatiSensori.listaOrdinata.Select(p => p.name), nomi);
+            });
+        }
+
+        [Fact]
+        public void CercaCitta_ChiusaNonCercaPiu()
+        {
+            CercaCitta pagina = null;
+            TelefonoInProcesso.SulMainThread(() =>
+            {
+                pagina = new CercaCitta();
+                Application.Current.MainPage.Navigation.PushModalAsync(pagina);
+                pagina.FindByName<Entry>("NomeCitta").Text = "Tor";
+                Application.Current.MainPage.Navigation.PopModalAsync();
+            });
+            Thread.Sleep(3000);
+            TelefonoInProcesso.SulMainThread(() =>
+            {
+                var righe = ((StackLayout)pagina.FindByName<ScrollView>("SVListaRisultati").Content).Children.Cast<StackLayout>();
+                Assert.DoesNotContain("Torino", righe.Select(r => ((Label)r.Children[0]).Text));
+            });
         }
 
         [Fact]
