@@ -1,4 +1,4 @@
-// Stand-in for the parts of Mono.Android that 002_RadMeterDroid calls. The package's name and version
+// Stand-in for the parts of Mono.Android that RadMeter.Droid calls. The package's name and version
 // are read from the app's AndroidManifest.xml, external storage is a folder of the phone's storage,
 // and the intents that are started show on the host screen.
 using System;

@@ -1,4 +1,4 @@
-// The host (the phone) for 002_RadMeterDroid: it starts the MainLauncher activity, creates the
+// The host (the phone) for RadMeter.Droid: it starts the MainLauncher activity, creates the
 // renderers that are exported for the views shown, paints the canvases, prints the screen as text
 // after each change and takes typed touches. The tests drive the app through the same calls.
 using System;
