@@ -246,7 +246,7 @@ namespace RadMeter
                     //Salvo posizione manuale
 
                         DatiSensori.PosizioneCorrenteManuale = new PosizioneGps();
-                        DatiSensori.PosizioneCorrenteManuale.latatiduine = citta.latitude;
+                        DatiSensori.PosizioneCorrenteManuale.latitudine = citta.latitude;
                         DatiSensori.PosizioneCorrenteManuale.longitudine = citta.longitude;
                         DatiSensori.PosizioneCorrenteManuale.NomeCitta = citta.name;
                         // Clearing this flag marks the radiation data as stale for the new manual

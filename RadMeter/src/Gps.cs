@@ -24,7 +24,7 @@ namespace RadMeter
                 if (location != null)
                 {
                     Console.WriteLine($"Latitude: {location.Latitude}, Longitude: {location.Longitude}, Altitude: {location.Altitude}");
-                    DatiSensori.PosizioneCorrenteGps.latatiduine = location.Latitude;
+                    DatiSensori.PosizioneCorrenteGps.latitudine = location.Latitude;
                     DatiSensori.PosizioneCorrenteGps.longitudine = location.Longitude;
                     if (location.Altitude.HasValue)
                         DatiSensori.PosizioneCorrenteGps.altitudine = (int)location.Altitude.Value;
@@ -61,7 +61,7 @@ namespace RadMeter
                     if (location != null)
                     {
                         Console.WriteLine($"Latitude: {location.Latitude}, Longitude: {location.Longitude}, Altitude: {location.Altitude}");
-                        DatiSensori.PosizioneCorrenteGps.latatiduine = location.Latitude;
+                        DatiSensori.PosizioneCorrenteGps.latitudine = location.Latitude;
                         DatiSensori.PosizioneCorrenteGps.longitudine = location.Longitude;
                         if (location.Altitude.HasValue)
                             DatiSensori.PosizioneCorrenteGps.altitudine = (int)location.Altitude.Value;

@@ -228,7 +228,7 @@ namespace RadMeter
                 fr.Padding = new Thickness(5, 4, 5, 6);
                 fr.Margin = new Thickness(10,0,0,0);
                 fr.VerticalOptions = LayoutOptions.Center;
-                double dist = Uty.CalcolaDistanzaDuePuntiGPS(new Location(DatiSensori.PosizioneCorrenteGps.latatiduine, DatiSensori.PosizioneCorrenteGps.longitudine),
+                double dist = Uty.CalcolaDistanzaDuePuntiGPS(new Location(DatiSensori.PosizioneCorrenteGps.latitudine, DatiSensori.PosizioneCorrenteGps.longitudine),
                                                             new Location(h.lat, h.lon), false);
                 Label distanza = new Label();
                 distanza.TextColor = Color.White;
@@ -333,7 +333,7 @@ namespace RadMeter
                 fr.Padding = new Thickness(5, 4, 5, 6);
                 fr.Margin = new Thickness(10, 0, 0, 0);
                 fr.VerticalOptions = LayoutOptions.Center;
-                double dist = Uty.CalcolaDistanzaDuePuntiGPS(new Location(DatiSensori.PosizioneCorrenteGps.latatiduine, DatiSensori.PosizioneCorrenteGps.longitudine),
+                double dist = Uty.CalcolaDistanzaDuePuntiGPS(new Location(DatiSensori.PosizioneCorrenteGps.latitudine, DatiSensori.PosizioneCorrenteGps.longitudine),
                                                             new Location(p.latitude, p.longitude), false);
                 Label distanza = new Label();
                 distanza.TextColor = Color.White;

@@ -486,7 +486,7 @@ namespace RadMeter
                         // An all-zero position with an empty name counts as not loaded yet. It is
                         // then rebuilt from the saved "lat#lon#name" setting, and only a string
                         // that splits into exactly three parts is used.
-                        if (DatiSensori.PosizioneCorrenteManuale.latatiduine == 0 && DatiSensori.PosizioneCorrenteManuale.longitudine == 0 && DatiSensori.PosizioneCorrenteManuale.NomeCitta == "")
+                        if (DatiSensori.PosizioneCorrenteManuale.latitudine == 0 && DatiSensori.PosizioneCorrenteManuale.longitudine == 0 && DatiSensori.PosizioneCorrenteManuale.NomeCitta == "")
                         {
                             string posizionesalvata = Uty.CaricaImpostazioni("PosizioneCorrenteManuale");
 
@@ -495,7 +495,7 @@ namespace RadMeter
                                 string[] mystring = posizionesalvata.Split('#');
                                 if (mystring.Length == 3)
                                 {
-                                    DatiSensori.PosizioneCorrenteManuale.latatiduine = Uty.ConvertToDouble(mystring[0]);
+                                    DatiSensori.PosizioneCorrenteManuale.latitudine = Uty.ConvertToDouble(mystring[0]);
                                     DatiSensori.PosizioneCorrenteManuale.longitudine = Uty.ConvertToDouble(mystring[1]);
                                     DatiSensori.PosizioneCorrenteManuale.NomeCitta = mystring[2];
                                 }
@@ -514,7 +514,7 @@ namespace RadMeter
                         {
                             InizializzaValoriPredefiniti();
                             isScaricamentoDatiInCorso = true;
-                            await WebService.getRadiazioneLANBENIX(DatiSensori.PosizioneCorrenteManuale.latatiduine, DatiSensori.PosizioneCorrenteManuale.longitudine,true);
+                            await WebService.getRadiazioneLANBENIX(DatiSensori.PosizioneCorrenteManuale.latitudine, DatiSensori.PosizioneCorrenteManuale.longitudine,true);
                         }
 
 
@@ -559,7 +559,7 @@ namespace RadMeter
                         if (!isScaricamentoDatiInCorso && !DatiSensori.isDatiRadiazioneAggiornati)
                         {
                             isScaricamentoDatiInCorso = true;
-                            await WebService.getRadiazioneLANBENIX(DatiSensori.PosizioneCorrenteGps.latatiduine, DatiSensori.PosizioneCorrenteGps.longitudine,true);
+                            await WebService.getRadiazioneLANBENIX(DatiSensori.PosizioneCorrenteGps.latitudine, DatiSensori.PosizioneCorrenteGps.longitudine,true);
                         }
 
                         if(NomeCitta == "")

@@ -35,7 +35,7 @@ namespace RadMeter
             }
 
             // Opens on a 500 km radius around the current GPS position.
-            MuoviMappaConCentro(500, DatiSensori.PosizioneCorrenteGps.latatiduine, DatiSensori.PosizioneCorrenteGps.longitudine);
+            MuoviMappaConCentro(500, DatiSensori.PosizioneCorrenteGps.latitudine, DatiSensori.PosizioneCorrenteGps.longitudine);
         }
 
 

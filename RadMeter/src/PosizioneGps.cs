@@ -5,7 +5,7 @@ namespace RadMeter.Entita
     /// </summary>
     public class PosizioneGps
     {
-        public double latatiduine { get; set; }
+        public double latitudine { get; set; }
         public double longitudine { get; set; }
         public int altitudine { get; set; }
         public double accuratezza { get; set; }

@@ -76,7 +76,7 @@ namespace RadMeter
         /// </summary>
         public double DistanzaDaPunto()
         {
-            Xamarin.Essentials.Location l1 = new Xamarin.Essentials.Location(DatiSensori.PosizioneCorrenteGps.latatiduine, DatiSensori.PosizioneCorrenteGps.longitudine);
+            Xamarin.Essentials.Location l1 = new Xamarin.Essentials.Location(DatiSensori.PosizioneCorrenteGps.latitudine, DatiSensori.PosizioneCorrenteGps.longitudine);
             Xamarin.Essentials.Location l2 = new Xamarin.Essentials.Location(latitude, longitude);
             return Uty.CalcolaDistanzaDuePuntiGPS(l1, l2, false);
         }

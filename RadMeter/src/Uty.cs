@@ -72,7 +72,7 @@ namespace RadMeter
         /// </summary>
         public static Task<string> getNomeCitta()
         {
-            return WebService.getNomeCitta(DatiSensori.PosizioneCorrenteGps.latatiduine, DatiSensori.PosizioneCorrenteGps.longitudine);
+            return WebService.getNomeCitta(DatiSensori.PosizioneCorrenteGps.latitudine, DatiSensori.PosizioneCorrenteGps.longitudine);
         }
     }
 }

@@ -163,7 +163,7 @@ namespace RadMeter.Tests
             try
             {
                 await Gps.AvviaGPS();
-                Assert.Equal(41.9, DatiSensori.PosizioneCorrenteGps.latatiduine);
+                Assert.Equal(41.9, DatiSensori.PosizioneCorrenteGps.latitudine);
                 Assert.Equal(12.5, DatiSensori.PosizioneCorrenteGps.longitudine);
                 Assert.Equal(1, DatiSensori.isSensoreGpsAble);
             }
