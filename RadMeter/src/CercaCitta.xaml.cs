@@ -113,9 +113,9 @@ namespace RadMeter
 
 
             // tappabile
-            var contentStyle = new TapGestureRecognizer();
+            var tapBack = new TapGestureRecognizer();
             // you can handle "Tapped" event in your code behind using:
-            contentStyle.Tapped += (s, e) =>
+            tapBack.Tapped += (s, e) =>
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {
@@ -124,7 +124,7 @@ namespace RadMeter
                 });
             };
 
-            Back.GestureRecognizers.Add(contentStyle);
+            Back.GestureRecognizers.Add(tapBack);
         }
 
         public void AvviaTimer()
@@ -208,7 +208,7 @@ namespace RadMeter
                     Margin=new Thickness(0,0,0,0)
                 };
 
-                Label LBHotHotPointTag = new Label()
+                Label LBHotPointTag = new Label()
                 {
                     FontSize = 12,
                     Text = " "+citta.provincia,
@@ -231,14 +231,14 @@ namespace RadMeter
 
 
                 SL.Children.Add(LBtext);
-                SL.Children.Add(LBHotHotPointTag);
+                SL.Children.Add(LBHotPointTag);
                 SL.Children.Add(boxLine);
 
 
                 //Creo gesture recognizer per selezionare la città cliccando sull'item
-                var tapforquestion = new TapGestureRecognizer();
+                var tapCitta = new TapGestureRecognizer();
                 // The lambda captures this item's citta, so each row saves its own place.
-                tapforquestion.Tapped += (s, e) =>
+                tapCitta.Tapped += (s, e) =>
                 {
                     Device.BeginInvokeOnMainThread(async () =>
                     {
@@ -260,7 +260,7 @@ namespace RadMeter
                         await Navigation.PopModalAsync();
                     });
                 };
-                SL.GestureRecognizers.Add(tapforquestion);
+                SL.GestureRecognizers.Add(tapCitta);
 
                 SLLista.Children.Add(SL);
             }

@@ -90,12 +90,12 @@ namespace RadMeter
 
         public void InizializzaEventi()
         {
-            TapGestureRecognizer tapGestureRecognizerButPlus = new TapGestureRecognizer();
-            tapGestureRecognizerButPlus.Tapped += (s, e) =>
+            TapGestureRecognizer tapGestureRecognizerButtShare = new TapGestureRecognizer();
+            tapGestureRecognizerButtShare.Tapped += (s, e) =>
             {
                 CondividiFoto();
             };
-            ButtShare.GestureRecognizers.Add(tapGestureRecognizerButPlus);
+            ButtShare.GestureRecognizers.Add(tapGestureRecognizerButtShare);
         }
 
         void canvasView_PaintSurface(object sender, SKPaintSurfaceEventArgs e)

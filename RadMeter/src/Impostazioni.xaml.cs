@@ -286,42 +286,42 @@ namespace RadMeter
             double screenHeight = MainPage.ScreenHeight;
 
             //utilizzo un valore per margini e padding
-            double PaddigMargin = screenWidth / 20;
+            double PaddingMargin = screenWidth / 20;
 
 
             //Header
             Header_logo.WidthRequest = screenWidth / 2.4F;
             Header.HeightRequest = screenWidth / 5;
-            Header_logo.Margin = new Thickness(0, PaddigMargin, 0, PaddigMargin / 10);
+            Header_logo.Margin = new Thickness(0, PaddingMargin, 0, PaddingMargin / 10);
 
 
             //Body
-            LabImpostazioni.Padding = new Thickness(PaddigMargin / 1.5, PaddigMargin * 1.4F, 0, PaddigMargin * 1.4F);
+            LabImpostazioni.Padding = new Thickness(PaddingMargin / 1.5, PaddingMargin * 1.4F, 0, PaddingMargin * 1.4F);
             LineaImpostazioni.WidthRequest = screenWidth;
             LineaImpostazioni.HeightRequest = screenWidth / 30.8F;
             
             //buttone lingua
             Img_ico_language.WidthRequest = screenWidth / 9.3F;
-            Img_ico_language.Margin = new Thickness(PaddigMargin / 1.2F, PaddigMargin / 2, PaddigMargin / 1.2F, PaddigMargin / 2);
+            Img_ico_language.Margin = new Thickness(PaddingMargin / 1.2F, PaddingMargin / 2, PaddingMargin / 1.2F, PaddingMargin / 2);
             Img_freccia1.WidthRequest = screenWidth / 20;
-            Img_freccia1.Margin = new Thickness(PaddigMargin / 2, 0, PaddigMargin / 1.2F, 0);
+            Img_freccia1.Margin = new Thickness(PaddingMargin / 2, 0, PaddingMargin / 1.2F, 0);
 
             //buttone skin
             Img_ico_skin.WidthRequest = screenWidth / 9.3F;
-            Img_ico_skin.Margin = new Thickness(PaddigMargin / 1.2F, PaddigMargin / 2, PaddigMargin / 1.2F, PaddigMargin / 2);
+            Img_ico_skin.Margin = new Thickness(PaddingMargin / 1.2F, PaddingMargin / 2, PaddingMargin / 1.2F, PaddingMargin / 2);
             Img_freccia2.WidthRequest = screenWidth / 20;
-            Img_freccia2.Margin = new Thickness(PaddigMargin / 2, 0, PaddigMargin / 1.2F, 0);
+            Img_freccia2.Margin = new Thickness(PaddingMargin / 2, 0, PaddingMargin / 1.2F, 0);
 
             //buttone info
             Img_IcoInfo.WidthRequest = screenWidth / 9.3F;
-            Img_IcoInfo.Margin = new Thickness(PaddigMargin / 1.2F, PaddigMargin / 2, PaddigMargin / 1.2F, PaddigMargin / 2);
+            Img_IcoInfo.Margin = new Thickness(PaddingMargin / 1.2F, PaddingMargin / 2, PaddingMargin / 1.2F, PaddingMargin / 2);
             Img_freccia3.WidthRequest = screenWidth / 20;
-            Img_freccia3.Margin = new Thickness(PaddigMargin / 2, 0, PaddigMargin / 1.2F, 0);
+            Img_freccia3.Margin = new Thickness(PaddingMargin / 2, 0, PaddingMargin / 1.2F, 0);
 
             //Aggiornamento
             LineaSeparazione.HeightRequest = screenWidth / 20;
-            Lab_aggiornamento.Margin = new Thickness(PaddigMargin / 1.2F, 0, 0, 0);
-            Lab_version.Margin = new Thickness(PaddigMargin / 2 , 0 , PaddigMargin / 1.2F, 0);
+            Lab_aggiornamento.Margin = new Thickness(PaddingMargin / 1.2F, 0, 0, 0);
+            Lab_version.Margin = new Thickness(PaddingMargin / 2 , 0 , PaddingMargin / 1.2F, 0);
 
             //BarraBottom
             double distBarraBottom = (screenWidth - screenWidth / 8 * 5) / (3 * 4 + 1);

@@ -135,12 +135,12 @@ namespace RadMeter
             LineaCN.HeightRequest = width / 30.8f;
             // Button padding is one thirteenth of the width left after five eighth-width buttons.
             // Example: width 400 gives (400 - 250) / 13 ≈ 11.5.
-            double heightButt = (width - width/8.0*5)/13.0;
+            double paddingButt = (width - width/8.0*5)/13.0;
             BarraBottom.WidthRequest = width;
             // The bar height combines 6% of the screen height with about two button paddings, for
             // the top and bottom of each icon.
-            BarraBottom.HeightRequest = height*0.06f+heightButt*2.1f;
-            Thickness thickbutt = new Thickness(heightButt, heightButt, heightButt, heightButt);
+            BarraBottom.HeightRequest = height*0.06f+paddingButt*2.1f;
+            Thickness thickbutt = new Thickness(paddingButt, paddingButt, paddingButt, paddingButt);
             ButtMap.WidthRequest = width / 8.0;
             ButtCentrali.WidthRequest = width / 8.0;
             // The Geiger button is wider, a sixth of the width against an eighth for the others.
@@ -276,14 +276,14 @@ namespace RadMeter
             if (DatiSensori.listaOrdinata == null)
                 return -1;
 
-            // EndElememnt is an exclusive end index, clamped to Count. Example: indice 20 and
+            // EndElement is an exclusive end index, clamped to Count. Example: indice 20 and
             // maxElem 10 give rows 20 to 29.
-            int EndElememnt = indice + maxElem;
-            if (EndElememnt > DatiSensori.listaOrdinata.Count)
-                EndElememnt = DatiSensori.listaOrdinata.Count;
+            int EndElement = indice + maxElem;
+            if (EndElement > DatiSensori.listaOrdinata.Count)
+                EndElement = DatiSensori.listaOrdinata.Count;
             // Returns 0 when the start index is already past the clamped end, so scrolling further
             // adds nothing.
-            if (EndElememnt < indice)
+            if (EndElement < indice)
                 return 0;
 
             var lista = DatiSensori.listaOrdinata;
@@ -302,7 +302,7 @@ namespace RadMeter
                 });
             }
 
-            for (int o = indice; o < EndElememnt; o++)
+            for (int o = indice; o < EndElement; o++)
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
@@ -313,7 +313,7 @@ namespace RadMeter
             int i = indice;
             int contati = indice;
             // Enumerates from indice to the end of the list; the contati check below stops it at
-            // EndElememnt.
+            // EndElement.
             foreach (var p in lista.GetRange(indice,lista.Count-indice))
             {
                 TapGestureRecognizer tap = new TapGestureRecognizer();
@@ -386,7 +386,7 @@ namespace RadMeter
                     i++;
                 });
                 contati++;
-                if(contati == EndElememnt)
+                if(contati == EndElement)
                     break;
                 
             }

@@ -78,7 +78,7 @@ namespace RadMeter
 
 
 
-            Thickness Padding = new Thickness(DimensioneMinimaPulsanti, DimensioneMinimaPulsanti, DimensioneMinimaPulsanti, DimensioneMinimaPulsanti);
+            Thickness PaddingPulsanti = new Thickness(DimensioneMinimaPulsanti, DimensioneMinimaPulsanti, DimensioneMinimaPulsanti, DimensioneMinimaPulsanti);
 
 
 
@@ -88,11 +88,11 @@ namespace RadMeter
             ButtInfo.WidthRequest = LarghezzaSchermo / 8;
             ButtImpostazioni.WidthRequest = LarghezzaSchermo / 8;
 
-            SLButtMap.Padding = Padding;
-            SLButtCentrali.Padding = Padding;
-            SLButtGieger.Padding = Padding;
-            SLButtInfo.Padding = Padding;
-            SLButtImpostazioni.Padding = Padding;
+            SLButtMap.Padding = PaddingPulsanti;
+            SLButtCentrali.Padding = PaddingPulsanti;
+            SLButtGieger.Padding = PaddingPulsanti;
+            SLButtInfo.Padding = PaddingPulsanti;
+            SLButtImpostazioni.Padding = PaddingPulsanti;
 
 
         }
@@ -101,52 +101,52 @@ namespace RadMeter
         public void InizializzaEventi()
         {
             // Button event handling
-            var tgr_Mappa = new TapGestureRecognizer();
-            tgr_Mappa.Tapped += (s, e) =>
+            var tgr_Centrali = new TapGestureRecognizer();
+            tgr_Centrali.Tapped += (s, e) =>
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     App.CurrentApp.OpenPage(App.PAGE_CENTRALI);
                 });
             };
-            ButtCentrali.GestureRecognizers.Add(tgr_Mappa);
-
-            var tgr_Centrali = new TapGestureRecognizer();
-            tgr_Centrali.Tapped += (s, e) =>
-            {
-                Device.BeginInvokeOnMainThread(() =>
-                {
-                    App.CurrentApp.OpenPage(App.PAGE_GEIGER);
-                });
-            };
-            ButtGieger.GestureRecognizers.Add(tgr_Centrali);
+            ButtCentrali.GestureRecognizers.Add(tgr_Centrali);
 
             var tgr_Gieger = new TapGestureRecognizer();
             tgr_Gieger.Tapped += (s, e) =>
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    App.CurrentApp.OpenPage(App.PAGE_LEGENDA);
+                    App.CurrentApp.OpenPage(App.PAGE_GEIGER);
                 });
             };
-            ButtInfo.GestureRecognizers.Add(tgr_Gieger);
+            ButtGieger.GestureRecognizers.Add(tgr_Gieger);
 
             var tgr_Info = new TapGestureRecognizer();
             tgr_Info.Tapped += (s, e) =>
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
+                    App.CurrentApp.OpenPage(App.PAGE_LEGENDA);
+                });
+            };
+            ButtInfo.GestureRecognizers.Add(tgr_Info);
+
+            var tgr_Impostazioni = new TapGestureRecognizer();
+            tgr_Impostazioni.Tapped += (s, e) =>
+            {
+                Device.BeginInvokeOnMainThread(() =>
+                {
                     App.CurrentApp.OpenPage(App.PAGE_IMPOSTAZIONI);
                 });
             };
-            ButtImpostazioni.GestureRecognizers.Add(tgr_Info);
+            ButtImpostazioni.GestureRecognizers.Add(tgr_Impostazioni);
 
-            var tgr_Gps = new TapGestureRecognizer();
-            tgr_Gps.Tapped += (s, e) =>
+            var tgr_Valore = new TapGestureRecognizer();
+            tgr_Valore.Tapped += (s, e) =>
             {
                 ScaricaDati();
             };
-            ButtGetValore.GestureRecognizers.Add(tgr_Gps);
+            ButtGetValore.GestureRecognizers.Add(tgr_Valore);
         }
 
 
@@ -222,7 +222,7 @@ namespace RadMeter
             {
                 Position = new Position(centrale.latitude, centrale.longitude),
                 Label = centrale.name,
-                Address = indice.ToString() ?? "",
+                Address = indice.ToString(),
                 Type = PinType.Place
             };
             pin.MarkerClicked += OnMarkerClickedAsync;
