@@ -30,7 +30,7 @@ namespace RadMeter
         public static bool isDatiRadiazioneAggiornati = false;
 
         /// <summary>
-        /// -1 marks these timing values as not yet measured.
+        /// -1 marks these dose rates (µSv/h) as not yet measured.
         /// </summary>
         public static double ms_medio = -1;
         public static double ms_min = -1;

@@ -103,9 +103,7 @@ namespace RadMeter
 
             SKSurface surface = e.Surface;
             SKCanvas canvas = surface.Canvas;
-            SKImageInfo imgInfo = e.Info;
-
-            info_img = imgInfo;
+            info_img = e.Info;
             SKBitmap bitmap;
 
 

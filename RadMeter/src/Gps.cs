@@ -29,7 +29,7 @@ namespace RadMeter
                     if (location.Altitude.HasValue)
                         DatiSensori.PosizioneCorrenteGps.altitudine = (int)location.Altitude.Value;
                     if (location.Accuracy.HasValue)
-                        DatiSensori.PosizioneCorrenteGps.accuratezza = (double)location.Accuracy.Value;
+                        DatiSensori.PosizioneCorrenteGps.accuratezza = location.Accuracy.Value;
                     // 1 marks the GPS as usable; every failure path sets it to 0.
                     DatiSensori.isSensoreGpsAble = 1;
 
@@ -66,7 +66,7 @@ namespace RadMeter
                         if (location.Altitude.HasValue)
                             DatiSensori.PosizioneCorrenteGps.altitudine = (int)location.Altitude.Value;
                         if (location.Accuracy.HasValue)
-                            DatiSensori.PosizioneCorrenteGps.accuratezza = (double)location.Accuracy.Value;
+                            DatiSensori.PosizioneCorrenteGps.accuratezza = location.Accuracy.Value;
                         DatiSensori.isSensoreGpsAble = 1;
 
                         if (location.Accuracy.HasValue)

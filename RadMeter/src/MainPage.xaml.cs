@@ -117,7 +117,7 @@ namespace RadMeter
             double newAltezzaMax = Uty.CaricaImpostazioniDouble("AltezzaSchermo");
             if(newAltezzaMax > 0)
             {
-                scrHeight = newAltezzaMax + 0;
+                scrHeight = newAltezzaMax;
             }
 
             ScreenWidth = scrWidth;
@@ -434,7 +434,7 @@ namespace RadMeter
         /// </summary>
         public void AvviaTimer()
         {
-            Device.StartTimer(TimeSpan.FromSeconds(1.000000), () =>
+            Device.StartTimer(TimeSpan.FromSeconds(1), () =>
             {
                 AggiornaLabel();
                 if (App.isFermaTimer)
@@ -719,7 +719,6 @@ namespace RadMeter
 
             Device.BeginInvokeOnMainThread(async () =>
             {
-                var myAngolo = angolo;
                 uint mydurata = 500;
                
                 if (isEmulated)
@@ -733,7 +732,7 @@ namespace RadMeter
                     mydurata = 0;
                 }
 
-                await Lancetta.RotateTo(myAngolo, mydurata);
+                await Lancetta.RotateTo(angolo, mydurata);
                 // Set only after the animation ends. A turn started by an earlier call can finish
                 // later and overwrite this value.
                 angolo_old = angolo;

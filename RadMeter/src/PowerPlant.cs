@@ -19,7 +19,6 @@ namespace RadMeter
     public class PowerPlant
     {
         #region Campi dati
-        //AndBeginBaseClass
         public const int ATTIVA = 0;
 		/// <summary>
 		/// Values of the status field; the server sends these integers, so the numbering must stay
@@ -27,7 +26,6 @@ namespace RadMeter
 		/// </summary>
 		public const int COSTRUZIONE = 1;
 		public const int DISMESSA = 2;
-		//AndEndBaseClass
 		#endregion
 
 
@@ -81,7 +79,6 @@ namespace RadMeter
             return Uty.CalcolaDistanzaDuePuntiGPS(l1, l2, false);
         }
 
-        //AndEndBaseClass
         #endregion
 
 

@@ -83,8 +83,7 @@ namespace RadMeter
         // The seen flag is saved before navigating away.
         Uty.SalvaImpostazioni("isTutorialVisto", "OK");
 
-        App c = App.CurrentApp;
-        c.OpenPage(App.PAGE_GEIGER);
+        App.CurrentApp.OpenPage(App.PAGE_GEIGER);
 
       });
 
